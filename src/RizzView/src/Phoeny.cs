@@ -1,0 +1,124 @@
+using Newtonsoft.Json.Linq;
+using System;
+using System.Net.Http;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using WallpaperApp;
+
+public class PhoenyCoreWrapper
+{
+    public class Player
+    {
+        private bool _isInitialized;
+
+        public bool Initialize()
+        {
+            try
+            {
+                int result = NativeMethods.fnlibphoenycore();
+                _isInitialized = (result == 0);
+                return _isInitialized;
+            }
+            catch (DllNotFoundException)
+            {
+                throw new Exception("找不到 libphoenycore.dll 文件");
+            }
+        }
+
+        public bool Play(string filePath)
+        {
+            if (!_isInitialized)
+            {
+                throw new InvalidOperationException("请先调用 Initialize() 方法");
+            }
+
+            if (string.IsNullOrEmpty(filePath))
+            {
+                throw new ArgumentException("文件路径不能为空");
+            }
+
+            int result = NativeMethods.startplay(filePath);
+            return (result == 0);
+        }
+
+
+        public bool Stop()
+        {
+            int result = NativeMethods.stopplay();
+            return (result == 0);
+        }
+
+        public void VolumeUp()
+        {
+            NativeMethods.upvolume();
+        }
+
+        public void VolumeDown()
+        {
+            NativeMethods.downvolume();
+        }
+
+        public void HideDesktop()
+        {
+            NativeMethods.hidedesktop();
+        }
+
+        public void Close()
+        {
+            try
+            {
+                Stop();
+                Thread.Sleep(200);
+
+                try
+                {
+                    Stop();
+                }
+                catch
+                {
+                }
+
+                Thread.Sleep(100);
+                NativeMethods.close();
+
+                Thread.Sleep(100);
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                _isInitialized = false;
+            }
+        }
+    }
+
+    internal static class NativeMethods
+    {
+        private const string DllName = "LIBPHOENYCORE.dll";
+
+        [DllImport(DllName, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
+        public static extern int fnlibphoenycore();
+
+        [DllImport(DllName, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
+        public static extern int startplay([MarshalAs(UnmanagedType.LPWStr)] string strpath);
+
+        [DllImport(DllName, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
+        public static extern int stopplay();
+
+        [DllImport(DllName, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
+        public static extern void downvolume();
+
+        [DllImport(DllName, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
+        public static extern void upvolume();
+
+        [DllImport(DllName, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
+        public static extern void hidedesktop();
+
+        [DllImport(DllName, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
+        public static extern void close();
+    }
+}
