@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 
 namespace WallpaperApp
 {
@@ -28,5 +30,17 @@ namespace WallpaperApp
         public string DefaultVideoPath { get; set; }
         public Dictionary<string, VideoCacheItem> VideoCache { get; set; } = new Dictionary<string, VideoCacheItem>();
         public long VideoCacheMaxBytes { get; set; } = 2147483648; // 2 GB
+
+        // 文件不存在时使用默认设置
+        public static AppSettings Load(string path)
+        {
+            return File.Exists(path) ? JsonConvert.DeserializeObject<AppSettings>(File.ReadAllText(path)) : new AppSettings();
+        }
+
+        public void Save(string path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, JsonConvert.SerializeObject(this, Formatting.Indented));
+        }
     }
 }
