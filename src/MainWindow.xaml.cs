@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -13,6 +14,7 @@ namespace WallpaperApp
 
         private readonly PhoenyCoreWrapper.Player player = new PhoenyCoreWrapper.Player();
         private bool playerInitialized;
+        private readonly VideoCacheManager videoCache = new VideoCacheManager(App.Settings, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "RizzView", "VideoCache"));
 
         public MainWindow()
         {
@@ -80,11 +82,28 @@ namespace WallpaperApp
             previewWindow.ShowDialog();
         }
 
-        private void BtnOnlineVideos_Click(object sender, RoutedEventArgs e)
+        private async void BtnOnlineVideos_Click(object sender, RoutedEventArgs e)
         {
             var selectionWindow = new VideoSelectionWindow();
             selectionWindow.Owner = this;
-            selectionWindow.ShowDialog();
+            if (selectionWindow.ShowDialog() != true)
+            {
+                return;
+            }
+
+            try
+            {
+                // 先把选中的视频下载到本地缓存
+                var video = selectionWindow.SelectedVideo;
+                string localPath = await Task.Run(() => videoCache.GetLocalPath(video));
+                var item = new WallpaperItem { Path = localPath, Title = Path.GetFileName(localPath), IsImage = false, Duration = video.duration };
+                lstWallpapers.Items.Add(item);
+                ShowPreview(item);
+            }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show(App.T("MsgDownloadVideoFailedPrefix") + ex.Message, App.T("MsgError"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+            }
         }
 
         public void AddToFavorites(WallpaperItem item)

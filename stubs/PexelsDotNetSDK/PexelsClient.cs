@@ -17,6 +17,12 @@ namespace PexelsDotNetSDK.Models
         public int id { get; set; }
         public string image { get; set; }
         public int duration { get; set; }
+        public List<VideoFile> video_files { get; set; }
+    }
+
+    public class VideoFile
+    {
+        public string link { get; set; }
     }
 
     public class VideoPage
@@ -68,7 +74,8 @@ namespace PexelsDotNetSDK.Api
                         {
                             id = entry.id,
                             duration = entry.duration,
-                            image = FileUri(library, entry.thumbnail)
+                            image = FileUri(library, entry.thumbnail),
+                            video_files = new List<VideoFile> { new VideoFile { link = FileUri(library, entry.video) } }
                         })
                         .ToList()
                 };
