@@ -61,7 +61,15 @@ namespace WallpaperApp
                     continue;
                 }
 
-                File.Delete(entry.Value.LocalPath);
+                try
+                {
+                    File.Delete(entry.Value.LocalPath);
+                }
+                catch (IOException)
+                {
+                    // 文件正被占用（如正作为动态壁纸播放），保留它
+                    continue;
+                }
                 settings.VideoCache.Remove(entry.Key);
                 totalBytes -= entry.Value.FileSizeBytes;
             }
