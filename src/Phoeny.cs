@@ -1,12 +1,6 @@
-using Newtonsoft.Json.Linq;
 using System;
-using System.Net.Http;
 using System.Runtime.InteropServices;
 using System.Threading;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Threading;
-using WallpaperApp;
 
 public class PhoenyCoreWrapper
 {
@@ -18,8 +12,7 @@ public class PhoenyCoreWrapper
         {
             try
             {
-                int result = NativeMethods.fnlibphoenycore();
-                _isInitialized = (result == 0);
+                _isInitialized = NativeMethods.fnlibphoenycore() == 0;
                 return _isInitialized;
             }
             catch (DllNotFoundException)
@@ -40,15 +33,13 @@ public class PhoenyCoreWrapper
                 throw new ArgumentException("文件路径不能为空");
             }
 
-            int result = NativeMethods.startplay(filePath);
-            return (result == 0);
+            return NativeMethods.startplay(filePath) == 0;
         }
 
 
         public bool Stop()
         {
-            int result = NativeMethods.stopplay();
-            return (result == 0);
+            return NativeMethods.stopplay() == 0;
         }
 
         public void VolumeUp()
