@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using Newtonsoft.Json;
 using PexelsDotNetSDK.Api;
 using PexelsDotNetSDK.Models;
 
@@ -13,11 +11,11 @@ namespace WallpaperApp
 {
     public partial class VideoSelectionWindow : Window
     {
-        private PexelsDotNetSDK.Api.PexelsClient pexelsClient;
-        private List<PexelsDotNetSDK.Models.Video> videos;
+        private PexelsClient pexelsClient;
+        private List<Video> videos;
 
-        public PexelsDotNetSDK.Models.Video SelectedVideo { get; private set; }
-        public List<PexelsDotNetSDK.Models.Video> Videos => videos;
+        public Video SelectedVideo { get; private set; }
+        public List<Video> Videos => videos;
 
         private string GetDefaultSearchKeyword()
         {
@@ -43,7 +41,7 @@ namespace WallpaperApp
         {
             InitializeComponent();
             // 初始化PexelsClient
-            pexelsClient = new PexelsDotNetSDK.Api.PexelsClient("YOUR_PEXELS_API_KEY");
+            pexelsClient = new PexelsClient("YOUR_PEXELS_API_KEY");
 
             ApplyLocalizedText();
             
@@ -99,16 +97,16 @@ namespace WallpaperApp
                 }
                 else
                 {
-                    videos = new List<PexelsDotNetSDK.Models.Video>();
+                    videos = new List<Video>();
                 }
             }
             catch (Exception)
             {
-                videos = new List<PexelsDotNetSDK.Models.Video>();
+                videos = new List<Video>();
             }
         }
         
-        private void AddVideoThumbnail(PexelsDotNetSDK.Models.Video video)
+        private void AddVideoThumbnail(Video video)
         {
             // 创建视频缩略图容器
             var border = new Border
@@ -163,7 +161,7 @@ namespace WallpaperApp
         
         private void VideoButton_Click(object sender, RoutedEventArgs e)
         {
-            if (sender is Button button && button.Tag is PexelsDotNetSDK.Models.Video selectedVideo)
+            if (sender is Button button && button.Tag is Video selectedVideo)
             {
                 SelectedVideo = selectedVideo;
                 DialogResult = true;
